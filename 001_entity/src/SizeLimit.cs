@@ -6,7 +6,7 @@ namespace entity
 	/// Summary description for SizeLimit.
 	/// </summary>
 	
-	class SizeLimit
+	public class SizeLimit
 	{
 		public string filePath;
 		public int mapnumber;

@@ -224,13 +224,13 @@ namespace LoadHalo2MapC
                 H2LoneIDCount = 1;
                 H2ReflexiveCount = 1;
 
-                BinaryReader br = new BinaryReader(new FileStream(MapLocation, FileMode.Open, FileAccess.Read, FileShare.Read));
+                BinaryReader br = new BinaryReader(new FileStream(MapLocation, FileMode.Open, FileAccess.Read, FileShare.Read), System.Text.Encoding.ASCII);
 
                 br.BaseStream.Position = metaOffset;
 
                 // Steps on 4-byte boundaries and stops so that each read stays inside the tag's
                 // meta; windows overlap by 4 bytes.
-                for (int i = 0; i <= metaSize - 4; i += 4)
+                for (int i = 0; i <= metaSize - 8; i += 4)
                 {
                     br.BaseStream.Position = metaOffset + i;
 
