@@ -34,15 +34,17 @@ public class EntityTests
 	[Fact]
 	public void SaveWritesHeaderFieldsOfItsChunk()
 	{
-		Patch patch = new Patch(WritePatch("Alpha", "Beta"));
+		Patch patch = new Patch(WritePatch("Alpha", "Ascension"));
+		// A second save of shorter strings leaves no tail of the first.
+		patch.Save(1, "Delta", "scenarios\\long", 0, 0, "a longer text", 0);
 		patch.Save(1, "Gamma", "scen", 0x11223344, 5000, "about", 3000);
 		patch.FS.Close();
 		byte[] data = File.ReadAllBytes(patch.filePath);
 		int at = 8 + Chunk;
-		Assert.Equal("scen", Encoding.ASCII.GetString(data, at + 12, 4));
+		Assert.Equal("scen", Encoding.ASCII.GetString(data, at + 12, 5).TrimEnd('\0'));
 		Assert.Equal(0x11223344u, BitConverter.ToUInt32(data, at + 268));
 		Assert.Equal(5000u, BitConverter.ToUInt32(data, at + 272));
-		Assert.Equal("about", Encoding.Unicode.GetString(data, at + 856, 10));
+		Assert.Equal("about", Encoding.Unicode.GetString(data, at + 856, 12).TrimEnd('\0'));
 		Assert.Equal(3000u, BitConverter.ToUInt32(data, at + 3160));
 		patch = new Patch(patch.filePath);
 		patch.FS.Close();
@@ -89,10 +91,9 @@ public class EntityTests
 		File.WriteAllBytes(path, data);
 		SizeLimit limit = new SizeLimit();
 		Assert.Equal(1234, limit.LoadLimit(path, 0));
-		limit.FS.Close();
+		// LoadLimit closes its stream, so the same file opens again.
 		limit.NewLimit(4321, path, 0);
 		Assert.Equal(4321, BitConverter.ToInt32(File.ReadAllBytes(path), 320));
 		Assert.Equal(4321, limit.LoadLimit(path, 0));
-		limit.FS.Close();
 	}
 }

@@ -16,7 +16,6 @@ class Program
 		{
 			SizeLimit limit = new SizeLimit();
 			Console.WriteLine("size limit: " + limit.LoadLimit(args[1], 0));
-			limit.FS.Close();
 		}
 	}
 }

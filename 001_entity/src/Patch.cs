@@ -64,22 +64,22 @@ namespace entity
 			UnicodeEncoding uni = new UnicodeEncoding();
 			ASCIIEncoding ascii = new ASCIIEncoding();
 
-			// Strings are written at their encoded length with no padding, so a shorter value
-			// leaves the old tail bytes in place.
-			byte[] scen = ascii.GetBytes(scenario);
+			// The name fills its 32-character field with zeros and the other strings end with a
+			// zero, so a shorter value leaves no old tail behind.
+			byte[] scen = ascii.GetBytes(scenario + "\0");
 			BW.BaseStream.Position = 8 + (185344*chunk) + 12;
 			BW.Write(scen);
 			BW.BaseStream.Position = 8 + (185344*chunk) + 268;
 			BW.Write(signature);
 
-			byte[] map = uni.GetBytes(name);
+			byte[] map = uni.GetBytes(name.PadRight(32, '\0'));
 			BW.BaseStream.Position = 8 + (185344*chunk) + 280;
 			BW.Write(map);
 			
 			BW.BaseStream.Position = 8 + (185344*chunk) + 272;
 			BW.Write(mapend);
 
-			byte[] tag = uni.GetBytes(description);
+			byte[] tag = uni.GetBytes(description + "\0");
 			BR.BaseStream.Position = 8 + (185344*chunk) + 856;
 			BW.Write(tag);
 

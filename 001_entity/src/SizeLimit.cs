@@ -23,9 +23,11 @@ namespace entity
 			FS = new FileStream(path,FileMode.Open);
 			BR = new BinaryReader(FS);
 			BW = new BinaryWriter(FS);
-			// The limit is a 32-bit integer at offset 320; the stream is left open after reading.
+			// The limit is a 32-bit integer at offset 320; the stream is closed after reading.
 			BR.BaseStream.Position = 320;
-			return (int)BR.ReadInt32();
+			int limit = (int)BR.ReadInt32();
+			FS.Close();
+			return limit;
 		}
 
 		public void NewLimit(int limit, string path, int Mapnumber)
