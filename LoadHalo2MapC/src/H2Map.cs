@@ -234,8 +234,7 @@ namespace LoadHalo2MapC
                 {
                     br.BaseStream.Position = metaOffset + i;
 
-                    string tagclass = new string(br.ReadChars(4));
-                    tagclass = strReverse(tagclass);
+                    string tagclass = strReverse(new string(br.ReadChars(4)));
                     int tagID = br.ReadInt32();
 
                     // Starts at 0, so the default slot 0 is compared too; its null path keeps it
@@ -319,7 +318,7 @@ namespace LoadHalo2MapC
 
                 if (ListType == 1)
                 {
-                    ProgressBar1.Maximum = (int)H2DependancyCount + 1;
+                    ProgressBar1.Maximum = H2DependancyCount + 1;
 
                     for (int i = 1; i <= H2DependancyCount; i++)
                     {
@@ -332,7 +331,7 @@ namespace LoadHalo2MapC
                 }
                 if (ListType == 2)
                 {
-                    ProgressBar1.Maximum = (int)H2LoneIDCount + 1;
+                    ProgressBar1.Maximum = H2LoneIDCount + 1;
 
                     for (int i = 1; i <= H2LoneIDCount; i++)
                     {
@@ -346,7 +345,7 @@ namespace LoadHalo2MapC
 
                 if (ListType == 3)
                 {
-                    ProgressBar1.Maximum = (int)H2ReflexiveCount + 1;
+                    ProgressBar1.Maximum = H2ReflexiveCount + 1;
 
                     for (int i = 1; i <= H2ReflexiveCount; i++)
                     {

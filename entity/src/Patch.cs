@@ -40,7 +40,7 @@ namespace entity
 		{
 			BR.BaseStream.Position = 4;
 			// The map count is a 16-bit value at offset 4, widened to int.
-			mapCount = (int)BR.ReadInt16();
+			mapCount = BR.ReadInt16();
 		}
 		public void  LoadMapNames()
 		{
@@ -49,7 +49,6 @@ namespace entity
 			UnicodeEncoding uni = new UnicodeEncoding();
 			for(int n=0; n<mapCount; n++)
 			{
-				buffer = new byte[64];
 				// The name is 64 bytes of UTF-16 at offset 280 in each chunk, which is 32
 				// characters; unused bytes decode as trailing characters.
 				BR.BaseStream.Position = 8 + (185344*n) + 280;
@@ -89,8 +88,6 @@ namespace entity
 
 		public void LoadDDSRaw(int chunk)
 		{
-			bitmap = new byte[182160];
-			
 			// The preview image sits 24 bytes past the map start field, at offset 3184 in the
 			// chunk.
 			BR.BaseStream.Position = 8 + (185344*chunk) + 3160 + 24;

@@ -25,7 +25,7 @@ namespace entity
 			BW = new BinaryWriter(FS);
 			// The limit is a 32-bit integer at offset 320; the stream is closed after reading.
 			BR.BaseStream.Position = 320;
-			int limit = (int)BR.ReadInt32();
+			int limit = BR.ReadInt32();
 			FS.Close();
 			return limit;
 		}
